@@ -119,6 +119,8 @@ public static class Program
 
     private static string Show(object value) => value switch
     {
+        Button button when button != null => $"{button.name} (interactable {button.interactable})",
+        TMPro.TextMeshProUGUI text when text != null => $"{text.name} \"{text.text}\"",
         UnityEngine.Object obj => obj == null ? "null" : obj.name,
         null => "null",
         string text => text,

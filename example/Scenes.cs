@@ -159,6 +159,7 @@ public static class Scenes
         pauseMenu.hubButton = MakeButton("PauseHub", pauseMenu.ToHub, panel);
         pauseMenu.menuButton = MakeButton("PauseMenu", pauseMenu.ToMenu, panel);
         MakeButton("PauseQuit", pauseMenu.Quit, panel);
+        pauseMenu.panel.SetActive(false);
     }
 
     private static void MakeCamera()
