@@ -19,14 +19,14 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         private static bool leftButtonHeld;
 
         // Set by the host, in screen pixels.
         public static Vector3 mousePosition { get; set; }
 
         // True in the first frame the key is held.
-        public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !heldLastFrame.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
 
         public static float GetAxisRaw(string axisName) => axisName == "Horizontal"
             ? Axis(KeyCode.D, KeyCode.A)
@@ -40,13 +40,13 @@ namespace UnityEngine
         // Host calls: hold or let go of a key or of the left mouse button.
         public static void SetKey(KeyCode key, bool down)
         {
-            if (down)
-            {
-                held.Add(key);
-            }
-            else
+            if (!down)
             {
                 held.Remove(key);
+            }
+            else if (held.Add(key))
+            {
+                pressed.Add(key);
             }
         }
 
@@ -57,14 +57,13 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            heldLastFrame.Clear();
-            heldLastFrame.UnionWith(held);
+            pressed.Clear();
         }
 
         internal static void Clear()
         {
             held.Clear();
-            heldLastFrame.Clear();
+            pressed.Clear();
             leftButtonHeld = false;
         }
     }
