@@ -90,7 +90,7 @@ public class GameManager : MonoBehaviour
         int lvl = GetLevel(type);
         int cost = GetCost(type, lvl);
 
-        gold -= cost;
+        soulCoin -= cost;
         SetLevel(type, lvl + 1);
 
         return true;
@@ -102,7 +102,7 @@ public class GameManager : MonoBehaviour
         if (lvl >= GetMaxLevel(type)) return false;
 
         int cost = GetCost(type, lvl);
-        return gold >= cost;
+        return soulCoin >= cost;
     }
 
     public int GetNextCost(UpgradeType type)
@@ -111,6 +111,25 @@ public class GameManager : MonoBehaviour
         if (lvl >= GetMaxLevel(type)) return -1;
 
         return GetCost(type, lvl);
+    }
+
+    public int GetBonus(UpgradeType type)
+    {
+        int[] bonuses = type switch
+        {
+            UpgradeType.HP => bonusHP,
+            UpgradeType.DMG => bonusDMG,
+            UpgradeType.Speed => bonusSP,
+            UpgradeType.StarterGold => starterGOLD,
+            _ => new int[0]
+        };
+
+        int bonus = 0;
+        for (int i = 0; i < GetLevel(type); i++)
+        {
+            bonus += bonuses[i];
+        }
+        return bonus;
     }
 
     private int GetLevel(UpgradeType type)
@@ -211,7 +230,7 @@ public class GameManager : MonoBehaviour
     private void ResetStats()
     {
         currentFloor = 1;
-        gold = 0;
+        gold = GetBonus(UpgradeType.StarterGold);
         enemiesKilled = 0;
         miniBossesKilled = 0;
         bossesKilled = 0;
@@ -236,8 +255,9 @@ public class GameManager : MonoBehaviour
 
     private void SetWeapon(PlayerController player, string name, int damage, float cooldown, float range)
     {
-        player.name = name;
-        player.damage = damage;
+        player.weapon = name;
+        weapon = name;
+        player.damage = damage + GetBonus(UpgradeType.DMG);
         player.attackCooldown = cooldown;
         player.attackRange = range;
     }

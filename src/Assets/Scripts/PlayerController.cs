@@ -33,6 +33,12 @@ public class PlayerController : MonoBehaviour, IDamageable
         rb = GetComponent<Rigidbody2D>();
         animator = GetComponent<Animator>();
         sprite = GetComponent<SpriteRenderer>();
+        if (GameManager.Instance != null)
+        {
+            maxHealth += GameManager.Instance.GetBonus(GameManager.UpgradeType.HP);
+            speed += GameManager.Instance.GetBonus(GameManager.UpgradeType.Speed);
+            GameManager.Instance.GetWeapon(this, GameManager.Instance.weapon);
+        }
         currentHealth = maxHealth;
     }
 
