@@ -34,6 +34,9 @@ public class GameTests
 
     private static string Scene => SceneManager.GetActiveScene().name;
 
+    private static float EnemyDistance() =>
+        Vector2.Distance(GameObject.Find("Enemy(Clone)").transform.position, GameObject.Find("Player").transform.position);
+
     [Fact]
     public void SoulShopSellsUpgradesForSoulCoins()
     {
@@ -85,5 +88,22 @@ public class GameTests
         Assert.Equal((170, 170), (Get<int>(player, "maxHealth"), Get<int>(player, "currentHealth")));
         Assert.Equal((10f, 35), (player.speed, player.damage));
         Assert.Equal(200, Game.gold);
+    }
+
+    [Fact]
+    public void DeathPaysSoulCoinsAndRetryStartsARunWhereEnemiesChase()
+    {
+        Play("click Play", "wait 1");
+        (Game.enemiesKilled, Game.miniBossesKilled, Game.bossesKilled) = (3, 1, 1);
+        Find<PlayerController>("Player").Damage(1000, Vector2.zero, 0f);
+        Assert.Equal(131, Game.soulCoin);
+        Assert.Equal((0, 0), (Game.enemiesKilled, Game.gold));
+        Assert.NotNull(GameObject.Find("Retry"));
+        Play("wait 5");
+        Assert.Null(GameObject.Find("Player"));
+        Play("click Retry", "key D 40", "wait 5");
+        float distance = EnemyDistance();
+        Play("wait 20");
+        Assert.True(EnemyDistance() < distance - 0.5f);
     }
 }
