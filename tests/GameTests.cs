@@ -106,4 +106,23 @@ public class GameTests
         Play("wait 20");
         Assert.True(EnemyDistance() < distance - 0.5f);
     }
+
+    [Fact]
+    public void RoomSpawnsItsEnemiesAndKeepsItsDoorsWhileAnyLives()
+    {
+        Play("click Play");
+        Game.NextFloor();
+        Play("wait 1", "key D 40", "wait 1");
+        RoomScript room = Find<RoomScript>("Room(Clone)");
+        BasicEnemy[] enemies = UnityEngine.Object.FindObjectsByType<BasicEnemy>(FindObjectsSortMode.None);
+        Assert.Equal(room.enemyNumber, enemies.Length);
+        Assert.All(enemies, e => Assert.Equal((120, 50, 25), (e.maxHealth, e.damage, e.droppedGold)));
+        Play("key D 80", "wait 1");
+        GameObject miniBossRoom = GameObject.Find("MiniBossRoom(Clone)");
+        Assert.True(miniBossRoom.transform.Find("Doors").gameObject.activeSelf);
+        Find<BasicEnemy>("MiniBoss(Clone)").Damage(1000, Vector2.zero, 0f);
+        Play("wait 3");
+        Assert.False(miniBossRoom.transform.Find("Doors").gameObject.activeSelf);
+        Assert.False(miniBossRoom.GetComponent<BoxCollider2D>().enabled);
+    }
 }

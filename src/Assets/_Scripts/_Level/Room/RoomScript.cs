@@ -212,6 +212,7 @@ public class RoomScript : MonoBehaviour
         ai.Init(this);
         BasicEnemy enemy = boss.GetComponent<BasicEnemy>();
         enemy.droppedGold = 300;
+        enemiesFolder.Add(boss);
 
     }
 
@@ -222,6 +223,7 @@ public class RoomScript : MonoBehaviour
         ai.Init(this);
         BasicEnemy enemy = boss.GetComponent<BasicEnemy>();
         enemy.droppedGold = 100;
+        enemiesFolder.Add(boss);
 
     }
 
