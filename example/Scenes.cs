@@ -100,7 +100,7 @@ public static class Scenes
         Set(roomManager, "bossPrefab", boss);
     }
 
-    // A room of 8 x 4 ground tiles around its centre, one tile missing inside.
+    // A room of 8 x 4 ground tiles around its centre, two tiles missing inside, corner to corner.
     private static GameObject MakeRoom(string name, Transform parent)
     {
         GameObject room = MakeTrigger(name, parent, 0f, 0f, new Vector2(8f, 4f));
@@ -110,7 +110,7 @@ public static class Scenes
         {
             for (int y = 0; y < 4; y++)
             {
-                ground.SetTile(new Vector3Int(x, y, 0), x == 3 && y == 1 ? null : tile);
+                ground.SetTile(new Vector3Int(x, y, 0), (x == 3 && y == 1) || (x == 4 && y == 2) ? null : tile);
             }
         }
         RoomScript roomScript = room.AddComponent<RoomScript>();
