@@ -52,7 +52,7 @@ public class GameTests
     }
 
     private static float EnemyDistance() =>
-        Vector2.Distance(GameObject.Find("Enemy(Clone)").transform.position, GameObject.Find("Player").transform.position);
+        Vector2.Distance(GameObject.Find("Enemy(Clone)").transform.position, Player.transform.position);
 
     [Fact]
     public void SoulShopSellsUpgradesForSoulCoins()
@@ -76,9 +76,11 @@ public class GameTests
     {
         Play("click Play", "key A 25", "key W 20");
         Assert.NotNull(GameObject.Find("BaltaPopup"));
+        TextWriter console = Console.Out;
         var log = new StringWriter();
         Console.SetOut(log);
         Play("key E");
+        Console.SetOut(console);
         Assert.Contains("Not enough gold!", log.ToString());
         Assert.Equal("Kilic", Find<PlayerController>("Player").weapon);
         Game.gold = 60;
