@@ -27,10 +27,7 @@ namespace UnityEngine
         // Destroys everything, kept objects too, and loads the scene afresh.
         public static void Start(string scene)
         {
-            foreach (GameObject go in objects.Where(g => g.transform.parent is null).ToList())
-            {
-                Kill(go);
-            }
+            objects.ForEach(g => g.kept = false);
             coroutines.Clear();
             doomed.Clear();
             Input.Clear();
@@ -108,15 +105,9 @@ namespace UnityEngine
             held = true;
             builders[scene]();
             held = false;
-            foreach (GameObject go in objects.Skip(first).ToList())
+            foreach (GameObject go in objects.Skip(first).Where(g => g.transform.parent is null && g.activeInHierarchy).ToList())
             {
-                if (go.activeInHierarchy)
-                {
-                    foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToList())
-                    {
-                        Wake(behaviour, true);
-                    }
-                }
+                go.Notify(true);
             }
             SceneManager.Loaded(scene);
         }
