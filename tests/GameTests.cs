@@ -291,6 +291,7 @@ public class GameTests
         Find<BasicEnemy>("Boss(Clone)").Damage(1000, Vector2.zero, 0f);
         Play("wait 2");
         Assert.Equal((1, 2), (Game.bossesKilled, Game.currentFloor));
+        Assert.Equal((410, 1), (Game.gold, Game.enemiesKilled));
         Assert.True(bossRoom == null && GameObject.Find("BossRoom(Clone)") != null);
     }
 

@@ -130,8 +130,7 @@ public class BasicEnemy : MonoBehaviour, IDamageable
             GameManager.Instance.bossesKilled++;
             GameManager.Instance.NextFloor();
         }
-
-        if (GameManager.Instance != null)
+        else if (GameManager.Instance != null)
         {
             GameManager.Instance.gold += droppedGold;
             if (isMiniBoss)
