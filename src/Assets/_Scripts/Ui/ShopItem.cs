@@ -90,7 +90,7 @@ public class ShopItem : MonoBehaviour
 
     void GiveRandom()
     {
-        //Kýlýç, Balta, Mýzrak, Can, Berserk, Shield, Heal
+        //Kılıç, Balta, Mızrak, Can, Berserk, Shield, Heal
         reward = (new List<RewardType>
         {
                 RewardType.Kilic,      
@@ -108,7 +108,7 @@ public class ShopItem : MonoBehaviour
         playerInRange = true;
         if (popup != null)
         {
-            popup.SetActive(true);     // ? placeholder görünsün
+            popup.SetActive(true);     // placeholder görünsün
         }
     }
 
@@ -117,7 +117,7 @@ public class ShopItem : MonoBehaviour
         playerInRange = false;
         if (popup != null)
         {
-            popup.SetActive(false);    // ? placeholder kaybolsun
+            popup.SetActive(false);    // placeholder kaybolsun
         }
     }
 

@@ -117,10 +117,10 @@ public class RoomScript : MonoBehaviour
                 float dist = Vector3.Distance(nodeA.transform.position, nodeB.transform.position);
                 if (dist <= maxNeighborDistance)
                 {
-                    // Bu node'un arasýnda diðer bir node var mý (çapraz engelleme)
+                    // Bu node'un arasında diğer bir node var mı (çapraz engelleme)
                     Vector3 diff = nodeB.transform.position - nodeA.transform.position;
 
-                    if (Mathf.Abs(diff.x) > 0.01f && Mathf.Abs(diff.y) > 0.01f) // çapraz mý?
+                    if (Mathf.Abs(diff.x) > 0.01f && Mathf.Abs(diff.y) > 0.01f) // çapraz mı?
                     {
                         Vector3 horizontalMiddle = nodeA.transform.position + new Vector3(diff.x, 0, 0);
                         Vector3 verticalMiddle = nodeA.transform.position + new Vector3(0, diff.y, 0);
