@@ -74,7 +74,7 @@ public class GameManager : MonoBehaviour
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         gameOver = false;
-        // Her yeni balanced room geldiğinde RoomManager'ı bul ve init et
+        // Her yeni sahne geldiğinde RoomManager'ı bul ve init et
         RoomManager rm = FindAnyObjectByType<RoomManager>();
         if (rm != null)
         {
