@@ -219,11 +219,11 @@ public class GameManager : MonoBehaviour
     {
         gameOver = true;
 
-        int earnedSP = enemiesKilled * 2 + miniBossesKilled * 25 + bossesKilled * 100;
+        int earnedSoulCoins = enemiesKilled * 2 + miniBossesKilled * 25 + bossesKilled * 100;
 
         // integer division makes floors 1–10 identical and jumps at 11, 21, 31…
-        soulCoin += earnedSP * (1 + (currentFloor - 1) / 10);
-        Debug.Log("You died but earned " + earnedSP + " soul coins but lost " + gold + " gold");
+        soulCoin += earnedSoulCoins * (1 + (currentFloor - 1) / 10);
+        Debug.Log("You died but earned " + earnedSoulCoins + " soul coins but lost " + gold + " gold");
 
         ResetStats();
     }
