@@ -98,7 +98,7 @@ public class BasicEnemy : MonoBehaviour, IDamageable
         IDamageable target = player.GetComponent<IDamageable>();
         if (target == null) return;
 
-        Vector2 knockback = ((Vector2)(player.transform.position - transform.position).normalized) * knockbackForce;
+        Vector2 knockback = (player.transform.position - transform.position).normalized * knockbackForce;
         target.Damage(damage, knockback, inflictedStun);
     }
 
